@@ -66,8 +66,7 @@ public class LamberController : MonoBehaviour
     }
 
     /// <summary>
-    /// Accuracy picks a quarter of the stump. A value of exactly 0.25, 0.5 or 0.75 matches no
-    /// branch and ends in Miss.
+    /// Accuracy picks a quarter of the stump.
     /// </summary>
     public void Felling()
     {
@@ -114,7 +113,7 @@ public class LamberController : MonoBehaviour
             }
         }
         // The struck flag ensures at most one zone resolves per chop.
-        if (!struck && accBarPingPong > 0.25 && accBarPingPong < 0.5)
+        if (!struck && accBarPingPong >= 0.25 && accBarPingPong < 0.5)
         {
             if (!leftOrRight || wholeStumpActive)
             {
@@ -149,7 +148,7 @@ public class LamberController : MonoBehaviour
             }
 
         }
-        if (!struck && accBarPingPong > 0.5 && accBarPingPong < 0.75)
+        if (!struck && accBarPingPong >= 0.5 && accBarPingPong < 0.75)
         {
             if (leftOrRight || wholeStumpActive)
             {
@@ -183,7 +182,7 @@ public class LamberController : MonoBehaviour
                 }
             }
         }
-        if (!struck && accBarPingPong > 0.75)
+        if (!struck && accBarPingPong >= 0.75)
         {
             if (leftOrRight || wholeStumpActive)
             {
@@ -223,6 +222,7 @@ public class LamberController : MonoBehaviour
             Miss();
             Debug.Log("Miss");
         }
+        miss = !struck;
 
         // Counting a round resets the power total, so the next round has to build it up again.
         if ((!powerSwitch && powerBarPingPong > 0.8f) || (!powerSwitch && roundBetweenFelling > 0.8f && !miss))

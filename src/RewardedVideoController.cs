@@ -123,6 +123,9 @@ public class RewardedVideoController : MonoBehaviour {
 
         InitAudioSource();
 
+        if (clearPrefsOnStart)
+            PlayerPrefs.DeleteAll();
+
         InitLockItems();
 
         currency = PlayerPrefs.GetInt("shopcurrency", 0);
@@ -571,7 +574,7 @@ public class RewardedVideoController : MonoBehaviour {
         SaveCurrency();
         UpdateCurrencyUI();
 
-        if (itemIndex != -1)
+        if (itemIndex != -1 && itemIndex < itemsRewardMultiplier.Length)
             return (int)(value * itemsRewardMultiplier[itemIndex]);
         else
         {
