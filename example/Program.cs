@@ -18,7 +18,12 @@ public static class Program
 
     public static void Main(string[] args)
     {
-        Scene scene = new Scene(!args.Contains("novideo"), args.Contains("debug"), args.Contains("clear"));
+        Scene scene = new Scene(s =>
+        {
+            s.adMob.useRewardBasedVideo = !args.Contains("novideo");
+            s.shop.debug = args.Contains("debug");
+            s.shop.clearPrefsOnStart = args.Contains("clear");
+        });
         Engine.Frame(frame);
         string line;
         while ((line = Console.ReadLine()) != null)

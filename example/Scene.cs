@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,15 +26,20 @@ public class Scene
     public List<UILabel> labels = new List<UILabel>();
     public List<GameObject> toggled = new List<GameObject>();
 
-    public Scene(bool useRewardBasedVideo = true, bool debug = false, bool clearPrefsOnStart = false)
+    /// <param name="setup">Changes inspector values once the objects are made, before they wake.</param>
+    public Scene(Action<Scene> setup = null)
     {
-        Engine.Load(() => Build(useRewardBasedVideo, debug, clearPrefsOnStart));
+        Engine.Load(() =>
+        {
+            Build();
+            setup?.Invoke(this);
+        });
     }
 
-    void Build(bool useRewardBasedVideo, bool debug, bool clearPrefsOnStart)
+    void Build()
     {
         adMob = new GameObject("AdMob").AddComponent<AdMob>();
-        adMob.useRewardBasedVideo = useRewardBasedVideo;
+        adMob.useRewardBasedVideo = true;
 
         // Rope game (item 0): the rope turns the item itself.
         GameObject ropeItem = Toggled("Rope");
@@ -90,8 +96,6 @@ public class Scene
         }
 
         shop = new GameObject("RewardedVideoController").AddComponent<RewardedVideoController>();
-        shop.clearPrefsOnStart = clearPrefsOnStart;
-        shop.debug = debug;
         shop.autogenerateShopPrices = true;
         shop.lockItems.Add(lumberLock);
         shop.lockItems.Add(carLock);
