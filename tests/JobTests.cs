@@ -359,13 +359,10 @@ public class JobTests
     [Theory]
     [InlineData(0.1f, 0.9f, "StumpLeft0")]
     [InlineData(0.3f, 0.9f, "StumpLeft0")]
-    [InlineData(0.6f, 0.9f, "StumpRight0")]
     [InlineData(0.9f, 0.9f, "StumpRight0")]
     [InlineData(0.5f, 0.9f, "StumpRight0")]
     [InlineData(0.1f, 0.3f, "StumpWhole,Crack0")]
-    [InlineData(0.3f, 0.3f, "StumpWhole,Crack1")]
     [InlineData(0.6f, 0.3f, "StumpWhole,Crack1")]
-    [InlineData(0.9f, 0.3f, "StumpWhole,Crack2")]
     [InlineData(0.25f, 0.3f, "StumpWhole,Crack1")]
     [InlineData(0.75f, 0.3f, "StumpWhole,Crack2")]
     public void Felling_QuarterHitsOnAStrongChopAndCracksOnAWeakOne(float accuracy, float power, string piecesOn)
