@@ -52,6 +52,7 @@ public class EpicGame : MonoBehaviour {
     {
         // Must run before GameOver, which reads this index and activeGameItem.
         indexActiveItem = index;
+        currenJumps = 0;
         activeGameItem = gameItem[index];
         activeUnit = activeGameItem.GetComponent<Unit>();
         activeGameItem.SetActive(true);
