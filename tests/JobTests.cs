@@ -87,6 +87,11 @@ public class JobTests
         Contact(scene.rope, scene.man);
         Assert.False(scene.epicGame.gameStarted);
         Assert.Equal(10, scene.shop.currency);
+        // A new game counts from zero.
+        scene.epicGame.Open(0);
+        Contact(scene.rope, scene.man);
+        Assert.Equal("YOU RESULT: 0", scene.epicGame.result.text);
+        Assert.Equal(10, scene.shop.currency);
     }
 
     [Fact]
