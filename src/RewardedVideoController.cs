@@ -189,7 +189,7 @@ public class RewardedVideoController : MonoBehaviour {
             if (lockItem.typeLock == TypeOfLock.Shop)
             {
                 if (autogenerateShopPrices)
-                    lockItem.price = (freeRewardAmount) * (tempIndex - 3) + (int)(startVideoRewardAmount / 2 * ((tempIndex - 2) * itemsRewardMultiplier[tempIndex - 1]));
+                    lockItem.price = (freeRewardAmount) * Mathf.Max(tempIndex - 3, 0) + (int)(startVideoRewardAmount / 2 * ((tempIndex - 2) * itemsRewardMultiplier[tempIndex - 1]));
 
                 // Only shop items count toward the video reward bonus.
                 shopItems.Add(lockItem);

@@ -372,6 +372,11 @@ namespace UnityEngine
             float repeated = t - MathF.Floor(t / (length * 2)) * length * 2;
             return length - MathF.Abs(repeated - length);
         }
+
+        public static int Max(int a, int b)
+        {
+            return a > b ? a : b;
+        }
     }
 
     public static class Time

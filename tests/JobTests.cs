@@ -233,6 +233,9 @@ public class JobTests
         Assert.True(item.available);
         Assert.False(scene.shop.shopLockDialogUI.activeSelf || scene.shop.shopLockUI.activeSelf);
         Assert.Equal(2500, scene.shop.videoRewardAmount);
+        // A shop item in the first place costs nothing rather than paying out.
+        scene = Load(s => s.shop.lockItems[0].typeLock = TypeOfLock.Shop);
+        Assert.Equal(0, scene.shop.lockItems[0].price);
     }
 
     [Fact]
