@@ -243,18 +243,18 @@ public class LamberController : MonoBehaviour
         StartCoroutine(Waiter(2, 1.0f));
     }
     /// <summary>
-    /// With i equal to 1, the chop resolves after y seconds. With i equal to 2, the bars restart
-    /// and hit clears, so Update can start a new cycle.
+    /// With step equal to 1, the chop resolves after the given seconds. With step equal to 2, the
+    /// bars restart and hit clears, so Update can start a new cycle.
     /// </summary>
-    IEnumerator Waiter(int i, float y)
+    IEnumerator Waiter(int step, float seconds)
     {
-        yield return new WaitForSeconds(y);
-        if (i == 1)
+        yield return new WaitForSeconds(seconds);
+        if (step == 1)
         {
             StopCoroutine("Waiter");          
             Felling();
         }
-        else if (i == 2)
+        else if (step == 2)
         {
             StopCoroutine("Waiter");
             powerSwitch = true;
