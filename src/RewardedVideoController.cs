@@ -189,7 +189,7 @@ public class RewardedVideoController : MonoBehaviour {
             if (lockItem.typeLock == TypeOfLock.Shop)
             {
                 if (autogenerateShopPrices)
-                    lockItem.price = (freeRewardAmount) * Mathf.Max(tempIndex - 3, 0) + (int)(startVideoRewardAmount / 2 * ((tempIndex - 2) * itemsRewardMultiplier[tempIndex - 1]));
+                    lockItem.price = freeRewardAmount * Mathf.Max(tempIndex - 3, 0) + (int)(startVideoRewardAmount / 2 * ((tempIndex - 2) * itemsRewardMultiplier[tempIndex - 1]));
 
                 // Only shop items count toward the video reward bonus.
                 shopItems.Add(lockItem);
@@ -246,7 +246,7 @@ public class RewardedVideoController : MonoBehaviour {
         else if (currentLockItem.typeLock == TypeOfLock.Shop)
         {
             currentLockItemPriceLabel.text = currentLockItem.price.ToString();
-            buyPriceLabel.text = ("-" + currentLockItem.price.ToString());
+            buyPriceLabel.text = "-" + currentLockItem.price.ToString();
         }
 
         // Uses itemIndex - 1 because indices start at 2.
