@@ -528,7 +528,6 @@ public class RewardedVideoController : MonoBehaviour {
     private static int secs;
     private static int mins;
     private static int hours;
-    private static float microsecs;
     private static string result = string.Empty;
 
     /// <summary>
@@ -537,8 +536,6 @@ public class RewardedVideoController : MonoBehaviour {
     /// <returns>A string representing time in format xm:xs</returns>
     public static string SecondsToTime(float seconds)
     {
-        microsecs = seconds - (int)seconds;
-
         // Fractions are dropped. For example, 3725 gives "1h:02m", 125.7 gives "2m:05s", and
         // exactly 3600 gives "60m:00s".
         if (seconds > 3600)
